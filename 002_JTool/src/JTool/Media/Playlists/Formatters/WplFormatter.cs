@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+
+
+namespace JTool.Media.Playlists.Formatters;
+
+
+//    WplFormatter Class
+// ~~~~~~~~~~~~~~~~~~~~~~~
+public class WplFormatter : XmlBasedFormatter
+{
+    protected override Dictionary<string, string> ImportNameSpace =>
+        [];
+
+
+    public override string FormatName => "Windows Media Player Playlist";
+
+
+    protected override string ImportXPath =>
+        "/smil/body/seq/media/@src";
+
+
+    protected override string ExportHeaderXml =>
+        "<?wpl version=\"1.0\"?>\n" +
+        "<smil>\n" +
+        "\t<head />\n" +
+        "\t<body>\n" +
+        "\t\t<seq>";
+
+
+    protected override string ExportItemXml =>
+        "\t\t\t<media src=\"{0}\" />";
+
+
+    protected override string ExportFooterXml =>
+        "\t\t</seq>\n" +
+        "\t</body>\n" +
+        "</smil>";
+}

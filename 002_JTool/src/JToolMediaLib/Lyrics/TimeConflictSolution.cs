@@ -1,0 +1,9 @@
+namespace JTool.Media.Lyrics;
+
+public enum TimeConflictSolution
+{
+    AutoAdjust,
+    AdjustToEarlier,
+    AdjustToLater,
+    Overwrite
+}
