@@ -223,7 +223,7 @@ public static class StringExtension
         }
         var length = match.Length;
         var index = text.Length;
-        while (length > 0 && text.LastIndexOf(match, index) == index - length)
+        while (length > 0 && index >= length && text.LastIndexOf(match, index - 1) == index - length)
         {
             index -= length;
         }

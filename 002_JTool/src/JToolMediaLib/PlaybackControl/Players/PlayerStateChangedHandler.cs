@@ -1,5 +1,3 @@
-using JTool.Media.Metadata;
-
 namespace JTool.Media.Players;
 
 public delegate void PlayerErrorHandler(object sender, ErrorEventArgs e);

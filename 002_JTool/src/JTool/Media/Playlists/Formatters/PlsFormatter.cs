@@ -54,7 +54,7 @@ public class PlsFormatter : IFormatter
                 continue;
             }
 
-            string[] array = content.Split('=');
+            string[] array = content.Split('=', 2);
 
             if (array.Length == 2)
             {

@@ -199,7 +199,7 @@ public class Lyrics
 		SortedDictionary<int, Lyric> dictionary = new();
 		foreach (KeyValuePair<int, Lyric> pair in _lyrics)
 		{
-			TimeSpan key = (pair.Key - t).FromCentiseconds();
+			TimeSpan key = TimeSpanExtension.FromCentiseconds(pair.Key - t);
 			pair.Value.Timestamp -= t;
 			dictionary.Add((int)key.TotalCentiseconds(), pair.Value);
 		}
@@ -343,7 +343,7 @@ public class Lyrics
 		if (string.IsNullOrWhiteSpace(text) || text.Length < 2)
 			return false;
 
-		string[] split = text.Split(':');
+		string[] split = text.Split(':', 2);
 		if (split.Length < 2)
 		{
 			return false;

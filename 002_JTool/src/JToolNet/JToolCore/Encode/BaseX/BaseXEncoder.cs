@@ -95,7 +95,18 @@ public class BaseXEncoder
 		if (text.Length == 0)
 			return [];
 
-		return [];
+		List<byte> b = new(text.Length * BlockSize / EncodedSize + BlockSize);
+		int i = 0;
+		for (; i + EncodedSize <= text.Length; i += EncodedSize)
+			b.AddRange(BaseXToBytes(text.Substring(i, EncodedSize), BlockSize));
+		if (i < text.Length)
+		{
+			int n = 1;
+			while (MaxLength(n) < text.Length - i)
+				n++;
+			b.AddRange(BaseXToBytes(text[i..], n));
+		}
+		return [.. b];
 	}
 	private string InternalEncode(List<byte> b)
 	{
@@ -110,7 +121,7 @@ public class BaseXEncoder
 		if (b.Count > 0)
 		{
 			ulong u = BytesToUlong(b);
-			bd.Append(UlongToBaseX(u, false));
+			bd.Append(UlongToBaseX(u, false).PadLeft(MaxLength(b.Count), CHARS[0]));
 		}
 		return bd.ToString();
 	}
@@ -124,6 +135,22 @@ public class BaseXEncoder
 		}
 		return u;
 	}
+
+	private byte[] BaseXToBytes(string s, int count)
+	{
+		ulong u = 0;
+		foreach (char c in s)
+			u = u * (ulong)Count + REV[c];
+
+		byte[] b = new byte[count];
+		for (int i = count - 1; i >= 0; i--, u >>= 8)
+			b[i] = (byte)u;
+		return b;
+	}
+
+	// Length of the largest value that the specified count of bytes takes, which is the length of a last group of that many bytes.
+	private int MaxLength(int bytes)
+		=> UlongToBaseX((1UL << 8 * bytes) - 1, false).Length;
 
 	// Algorithm
 	/*
