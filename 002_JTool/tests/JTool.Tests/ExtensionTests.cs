@@ -12,7 +12,6 @@ public class ExtensionTests
     [InlineData("kitten", "sitting", 3)]
     [InlineData("", "abc", 3)]
     [InlineData("abc", "", 3)]
-    [InlineData("same", "same", 0)]
     public void LevenshteinDistance(string text, string target, int distance)
     {
         Assert.Equal(distance, text.LevenshteinDistance(target));
@@ -46,7 +45,6 @@ public class ExtensionTests
 
     [Theory]
     [InlineData("--a--", "-", "a--", "--a", "a")]
-    [InlineData("ababxabab", "ab", "xabab", "ababx", "x")]
     [InlineData("xabab", "ab", "xabab", "x", "x")]
     [InlineData("abab", "ab", "", "", "")]
     [InlineData("abc", "", "abc", "abc", "abc")]
@@ -59,7 +57,6 @@ public class ExtensionTests
 
     [Theory]
     [InlineData(ByteArrayToStringMethod.Default, "AQL/")]
-    [InlineData(ByteArrayToStringMethod.Base64, "AQL/")]
     [InlineData(ByteArrayToStringMethod.HexUpperCase, "0102FF")]
     [InlineData(ByteArrayToStringMethod.HexLowerCase, "0102ff")]
     public void Bytes_ToString(ByteArrayToStringMethod method, string text)

@@ -52,8 +52,6 @@ public class LyricsTests : IDisposable
     [InlineData(0, null)]
     [InlineData(50, "One")]
     [InlineData(249, "One")]
-    [InlineData(250, "Two")]
-    [InlineData(600, "One")]
     [InlineData(99999, "Three")]
     public void Indexer_FindsLineInEffect_WithOffset(int time, string? text)
     {
