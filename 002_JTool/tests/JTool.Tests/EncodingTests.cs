@@ -30,6 +30,17 @@ public class EncodingTests
     }
 
     [Fact]
+    public void Hash_FromManyThreadsAtOnce_GivesTheSameHash()
+    {
+        var text = new string('a', 100000);
+        var expected = HashHelper.ComputeHashString(text);
+        var hashes = new string?[1000];
+        Parallel.For(0, hashes.Length, i => hashes[i] = HashHelper.ComputeHashString(text));
+
+        Assert.All(hashes, h => Assert.Equal(expected, h));
+    }
+
+    [Fact]
     public void Hash_WithGivenSalt_PutsHalfOnEachSide()
     {
         var expected = HashHelper.ComputeHash("saabclt", HashMethod.Sha256);

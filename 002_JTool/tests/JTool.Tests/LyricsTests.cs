@@ -45,6 +45,7 @@ public class LyricsTests : IDisposable
         Assert.Equal(20000, lyrics.Length);
         Assert.Equal(500, lyrics.Offset);
         Assert.Equal("100One,300Two,550One,725Three", Dump(lyrics));
+        Assert.Equal("900Words before  after", Dump(Load("[00:09]Words before [label] after")));
         Assert.False(new Lyrics().LoadFromLrc(Path.Combine(_dir, "missing.lrc")));
     }
 

@@ -8,7 +8,7 @@ public static class HashHelper
 	private const string SALT_TABLE = "1234567890-=qwertyuiop[]asdfghjkl;zxcvbnm,.~!@#$^&()_+QWERTYUIOP{}|ASDFGHJKL:ZXCVBNM";
 	private static readonly int SALT_TABLE_LEN = SALT_TABLE.Length;
 	private static readonly Encoding UTF8 = Encoding.UTF8;
-	private static readonly Dictionary<HashMethod, Lazy<HashAlgorithm>> HASH = new()
+	private static readonly Dictionary<HashMethod, ThreadLocal<HashAlgorithm>> HASH = new()
 	{
 		[HashMethod.Default] = new(() => SHA512.Create()),
 		[HashMethod.Md5] = new(() => MD5.Create()),

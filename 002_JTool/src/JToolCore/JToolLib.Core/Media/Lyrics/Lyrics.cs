@@ -335,7 +335,7 @@ public class Lyrics
 			return null;
 
 		string result = text.Substring(l + 1, r - l - 1);
-		text = text[(r + 1)..];
+		text = text[..l] + text[(r + 1)..];
 		return result;
 	}
 	private bool ParseAndApplySpecialTag(string text)
