@@ -8,12 +8,11 @@ public static class ByteExtension
 		if (b is null || b.Length == 0)
 			return string.Empty;
 
-		var s = method switch
+		return method switch
 		{
 			ByteArrayToStringMethod.HexUpperCase => Convert.ToHexString(b),
 			ByteArrayToStringMethod.HexLowerCase => Convert.ToHexString(b).ToLower(),
 			_ => Convert.ToBase64String(b),
 		};
-		return s;
 	}
 }

@@ -14,8 +14,7 @@ public static class MethodBaseExtension
             return null;
         }
 
-        var n = m.Name;
-        return n[4..];
+        return m.Name[4..];
     }
 
     public static bool IsGetter(this MethodBase m)

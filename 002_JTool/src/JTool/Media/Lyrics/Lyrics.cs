@@ -199,9 +199,8 @@ public class Lyrics
 		SortedDictionary<int, Lyric> dictionary = new();
 		foreach (KeyValuePair<int, Lyric> pair in _lyrics)
 		{
-			TimeSpan key = TimeSpanExtension.FromCentiseconds(pair.Key - t);
 			pair.Value.Timestamp -= t;
-			dictionary.Add((int)key.TotalCentiseconds(), pair.Value);
+			dictionary.Add(pair.Key - t, pair.Value);
 		}
 		_lyrics = dictionary;
 		RebuildKey();
@@ -306,7 +305,7 @@ public class Lyrics
 				int ts = ParseTimestamp(sqrb);
 				if (ts >= 0)
 				{
-					time_tags!.Add(ts);
+					time_tags.Add(ts);
 				}
 			}
 			foreach (int tag in time_tags)
